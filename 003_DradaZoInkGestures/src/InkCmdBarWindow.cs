@@ -4,6 +4,8 @@ using Microsoft.Office.Core;
 
 namespace DradaZo.InkGestures {
 
+public delegate void BtnClickDelegate();
+
 public partial class InkCmdBarWindow: CmdBarWindow {
    /// <summary>
    /// Shared across all toolbar windows, whether floating or docked.
@@ -14,8 +16,6 @@ public partial class InkCmdBarWindow: CmdBarWindow {
    private const string gesturesTag = "DradaZo.ToggleGestures";
 
    protected static CommandBarButton statusBtn;
-
-   public delegate void BtnClickDelegate();
 
    public static event BtnClickDelegate InkBtnClick;
 

@@ -4,7 +4,7 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using Microsoft.Ink;
 using System.IO;
-using GestureLogger;
+using DradaZo.GestureLogger;
 
 namespace DradaZo.InkGestures
 {

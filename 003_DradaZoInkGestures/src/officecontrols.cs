@@ -745,41 +745,4 @@ namespace DradaZo.InkGestures
         }
 
     }
-
-
-
-    /// <summary>
-    /// Tags used to tell the add-in's own controls apart from built-in ones. Changing a value means
-    /// controls created with the old tag are no longer found, and new ones are added next to them.
-    /// </summary>
-    public class OfficeControlTags
-    {
-
-        /// <summary>
-        /// String for disable gestures button. 
-        /// </summary>
-        public const string DisableGesturesTag = "DradaZo.DisableGestures";
-
-        /// <summary>
-        /// String for toggle gestures button. 
-        /// </summary>
-        public const string ToggleGesturesTag = "DradaZo.ToggleGestures";
-
-        /// <summary>
-        /// String for toggle gestures menu. 
-        /// </summary>
-        public const string ToggleGesturesMenuTag = "DradaZo.ToggleGesturesMenu";
-
-
-        /// <summary>
-        /// String for gesture help menu. 
-        /// </summary>
-        public const string GesturesHelpBtnTag = "GesturesHelpButton";
-
-        /// <summary>
-        /// String for options menu. 
-        /// </summary>
-        public const string OptionsMenuTag = "DradaZo.OptionsMenu";
-
-    }
 }

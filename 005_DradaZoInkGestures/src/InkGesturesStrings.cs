@@ -28,18 +28,37 @@ namespace DradaZo.InkGestures
 	}
 
     /// <summary>
-    /// Tag values stored on the Office controls the add-in creates.
+    /// Tags used to tell the add-in's own controls apart from built-in ones. Changing a value means
+    /// controls created with the old tag are no longer found, and new ones are added next to them.
     /// </summary>
     public class OfficeControlTags
     {
+
         /// <summary>
-        /// The uninstaller finds controls by these tags, so a changed tag leaves the old controls
-        /// behind in Word.
+        /// String for disable gestures button. 
         /// </summary>
         public const string DisableGesturesTag = "DradaZo.DisableGestures";
+
+        /// <summary>
+        /// String for toggle gestures button. 
+        /// </summary>
         public const string ToggleGesturesTag = "DradaZo.ToggleGestures";
+
+        /// <summary>
+        /// String for toggle gestures menu. 
+        /// </summary>
         public const string ToggleGesturesMenuTag = "DradaZo.ToggleGesturesMenu";
+
+
+        /// <summary>
+        /// String for gesture help menu. 
+        /// </summary>
         public const string GesturesHelpBtnTag = "GesturesHelpButton";
+
+        /// <summary>
+        /// String for options menu. 
+        /// </summary>
         public const string OptionsMenuTag = "DradaZo.OptionsMenu";
+
     }
 }
