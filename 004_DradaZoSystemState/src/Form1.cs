@@ -13,6 +13,7 @@ using System.Runtime.InteropServices;
 using System.Threading;
 using System.Security;
 using System.Security.Permissions;
+using DradaZo.InkGestures;
 
 namespace DradaZo.SystemState
 {
@@ -168,9 +169,9 @@ namespace DradaZo.SystemState
 
 			// We use mscorcfg.dll (the one with the tool in it for enumerating GAC)
 			string runTimePath = System.Runtime.InteropServices.RuntimeEnvironment.GetRuntimeDirectory();
-			// GetRuntimeDirectory ends with a path separator, so plain concatenation gives the
-			// full file path.
-			string mscorcfgPath = runTimePath + "mscorcfg.dll";
+			// Under Mono GetRuntimeDirectory has no trailing path separator, so the file name is
+			// joined with Path.Combine.
+			string mscorcfgPath = Path.Combine(runTimePath, "mscorcfg.dll");
 			
 			Assembly a = null;
 			// Load by file name
@@ -241,10 +242,8 @@ namespace DradaZo.SystemState
 			// Get the the application location
 
 			string executingAssemblyPath = Assembly.GetExecutingAssembly().Location;
-			// Keeps everything up to and including the last backslash, e.g. "C:\A\SystemState.exe"
-			// gives "C:\A\".
-			string path = executingAssemblyPath.Substring(0, 
-				executingAssemblyPath.LastIndexOf("\\") + 1);
+			// The executable's folder, e.g. "C:\A\SystemState.exe" gives "C:\A".
+			string path = Path.GetDirectoryName(executingAssemblyPath);
 
 			// Enumerate through local files
 			DirectoryInfo localInfo = new DirectoryInfo(path);			
@@ -304,8 +303,8 @@ namespace DradaZo.SystemState
 			RegistryKey keyWordAddins = null;
 			try {
 				keyWordAddins = Registry.LocalMachine.OpenSubKey("SOFTWARE")
-					.OpenSubKey("Microsoft").OpenSubKey("Office")
-					.OpenSubKey("Word").OpenSubKey("Addins");
+					?.OpenSubKey("Microsoft")?.OpenSubKey("Office")
+					?.OpenSubKey("Word")?.OpenSubKey("Addins");
 			}
 			catch (SecurityException) 
 			{
@@ -359,8 +358,8 @@ namespace DradaZo.SystemState
 			RegistryKey keyPolicy = null;
 			try {
 				keyPolicy = Registry.LocalMachine.OpenSubKey("SOFTWARE")
-					.OpenSubKey("Microsoft").OpenSubKey(".NETFramework")
-					.OpenSubKey("policy");
+					?.OpenSubKey("Microsoft")?.OpenSubKey(".NETFramework")
+					?.OpenSubKey("policy");
 			}
 			catch (SecurityException) 
 			{

@@ -62,10 +62,8 @@ public class Uninstaller1 : System.Configuration.Install.Installer
 
         // We want to delete log files for this domain
         string path = Assembly.GetExecutingAssembly().Location;
-        // The log sits next to this assembly, so everything from the last backslash on is cut off
-        // and the file name is appended.
-        string log = path.Substring(0, path.LastIndexOf("\\"));
-        log += "\\InkGestures.log";
+        // The log sits next to this assembly, so the file name is joined to the assembly's folder.
+        string log = Path.Combine(Path.GetDirectoryName(path), "InkGestures.log");
 
         if (File.Exists(log))
         {
@@ -153,11 +151,11 @@ public class Uninstaller1 : System.Configuration.Install.Installer
                     {
                         ctrl.Delete(Type.Missing);
                         // Each COM reference is released right away so this hidden Word instance
-                        // can shut down after Quit.
-                        Marshal.ReleaseComObject(ctrl);
+                        // can shut down after Quit. Only a COM object has one (Mono throws otherwise).
+                        if (Marshal.IsComObject(ctrl)) Marshal.ReleaseComObject(ctrl);
                     }
 
-                    Marshal.ReleaseComObject(commandBar);
+                    if (Marshal.IsComObject(commandBar)) Marshal.ReleaseComObject(commandBar);
                 }
 
                 
@@ -172,17 +170,17 @@ public class Uninstaller1 : System.Configuration.Install.Installer
                     if (ctrl != null)
                     {
                         ctrl.Delete(Type.Missing);
-                        Marshal.ReleaseComObject(ctrl);
+                        if (Marshal.IsComObject(ctrl)) Marshal.ReleaseComObject(ctrl);
                     }
 
                     ctrl = commandBar.FindControl(Microsoft.Office.Core.MsoControlType.msoControlButton, NULL, OfficeControlTags.OptionsMenuTag, NULL, false) as Microsoft.Office.Core.CommandBarControl;
                     if (ctrl != null)
                     {
                         ctrl.Delete(Type.Missing);
-                        Marshal.ReleaseComObject(ctrl);
+                        if (Marshal.IsComObject(ctrl)) Marshal.ReleaseComObject(ctrl);
                     }
 
-                    Marshal.ReleaseComObject(commandBar);
+                    if (Marshal.IsComObject(commandBar)) Marshal.ReleaseComObject(commandBar);
                 }
 
                 /// 
@@ -196,10 +194,10 @@ public class Uninstaller1 : System.Configuration.Install.Installer
                     if (ctrl != null)
                     {
                         ctrl.Delete(Type.Missing);
-                        Marshal.ReleaseComObject(ctrl);
+                        if (Marshal.IsComObject(ctrl)) Marshal.ReleaseComObject(ctrl);
                     }
 
-                    Marshal.ReleaseComObject(commandBar);
+                    if (Marshal.IsComObject(commandBar)) Marshal.ReleaseComObject(commandBar);
                 }
             }
             finally
