@@ -136,9 +136,9 @@ namespace DradaZo.InkGestures
         private void okBtn_Click(object sender, System.EventArgs e)
         {
             // With the control box hidden, this handler (also triggered by Enter as the accept
-            // button) is how the dialog is dismissed; hiding a modal form ends ShowDialog without
-            // disposing it.
-            this.Hide();
+            // button) is how the dialog is dismissed; closing a modal form ends ShowDialog without
+            // disposing it (hiding it instead leaves the owner disabled under Mono).
+            this.Close();
         }
 
         private void dontShowCheckBox_CheckedChanged(object sender, System.EventArgs e)

@@ -44,6 +44,9 @@ public class GesturesInkOverlay: InkOverlay {
    public static event InkOverlayErrorHandler InkOverlayError;
 
    public static GesturesInkOverlay GetInstance() {
+      // After Dispose (the add-in unloaded), a new load gets a new overlay.
+      if (instance == null)
+         instance = new GesturesInkOverlay();
       return instance;
    }
 
@@ -137,7 +140,7 @@ public class GesturesInkOverlay: InkOverlay {
    /// too.
    /// </summary>
    public static void SetPenColor(Color color) {
-      instance.DefaultDrawingAttributes.Color = color;
+      GetInstance().DefaultDrawingAttributes.Color = color;
       penColor = color;
    }
 

@@ -699,6 +699,8 @@ namespace DradaZo.InkGestures
 					int pb = sel.Range.Bold;
 
 					Range r = getRange(0,0);
+					if(r == null)	// nothing at that point (getRange may give null)
+						return;
 					int nb = r.Bold;
 					if(nb == 0)
 						sel.Range.Bold = -1;	// all bold
@@ -1052,9 +1054,9 @@ namespace DradaZo.InkGestures
 				if(gestureLogger == null)
 					gestureLogger = new GestureLogger.GestureLogger(recorder);
 			}
-			if(recorder.Destination == RecordDestination.Jet)
+			if(recorder.Destination == RecordDestination.file)
 				recorder.SetLogFile(newPath);
-			else if(recorder.Destination == RecordDestination.Text)
+			else if(recorder.Destination == RecordDestination.directory)
 				recorder.SetLogDirectory(newPath);
 
 			Options.SaveLogPath(newPath);

@@ -645,6 +645,11 @@ namespace DradaZo.InkGestures
           // Dispose.
           appRegKey = null;
         }
+        catch(System.IO.IOException)
+        {
+          // Under Mono the key throws this instead once any other handle on it was closed.
+          appRegKey = null;
+        }
       }
         if (appRegKey == null)
       {
@@ -721,6 +726,10 @@ namespace DradaZo.InkGestures
           int test = appRegKey.ValueCount;
         }
         catch(ObjectDisposedException)
+        {
+          appRegKey = null;
+        }
+        catch(System.IO.IOException)
         {
           appRegKey = null;
         }
