@@ -66,6 +66,7 @@ namespace DradaZo.Tests
 		static LicensedApp StartLicence(out int result, out bool created)
 		{
 			LicensedApp app = new LicensedApp();
+			app.SetProductCode(44);
 			app.SetLicenseKeyPath(@"Software\DradaZo\InkGestures\License");
 			created = false;
 			result = app.Startup(ref created);
@@ -211,7 +212,12 @@ namespace DradaZo.Tests
 			Assert.Equal(20, app.GetNumberOfDaysRemaining());
 			app.Shutdown();
 
-			// another machine's licence, a damaged one, or none after a run: no trial
+			// another product's or machine's licence, a damaged one, or none after a run: no trial
+			Assert.StartsWith("44|", Stored);
+			Stored = "45" + Stored.Substring(2);
+			StartLicence(out result, out created);
+			Assert.Equal(LicensedApp.LICENSE_STORE_INVALID, result);
+			Stored = "44" + Stored.Substring(2);
 			Stored = Stored.Replace(Stored.Split('|')[1], "00000000-0000-0000-0000-000000000000");
 			StartLicence(out result, out created);
 			Assert.Equal(LicensedApp.LICENSE_STORE_INVALID, result);

@@ -89,6 +89,7 @@ namespace DradaZo.InkGestures
 				m_LicenseStore = null;
 			}
 			m_License = new SharewareLicense();
+			m_License.SetProductCode(ProductCode);
 
 			if (m_License == null)
 			{
@@ -360,6 +361,7 @@ namespace DradaZo.InkGestures
 
 		public void SetProductCode(UInt32 productCode)
 		{
+			ProductCode = productCode;
 			if (m_License != null)
 			{
 				m_License.SetProductCode(productCode);
