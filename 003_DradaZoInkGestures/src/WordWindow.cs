@@ -182,9 +182,10 @@ namespace DradaZo.InkGestures {
 		/// reaches a subclass); when Word's window still shows a pane, the window was replaced.
 		/// </summary>
 		private void checkWindow() {
+			IntPtr wwb = paneParent();
 			if(Handle != IntPtr.Zero) {
 				IntPtr wwg = IntPtr.Zero;
-				while((wwg = (IntPtr)Win32.FindWindowEx((int)paneParent(), (int)wwg, "_WwG", null)) != IntPtr.Zero)
+				while((wwg = (IntPtr)Win32.FindWindowEx((int)wwb, (int)wwg, "_WwG", null)) != IntPtr.Zero)
 					if(wwg == Handle) {
 						checkSplit();
 						return;
@@ -193,7 +194,7 @@ namespace DradaZo.InkGestures {
 				disposeScrollbars();
 				ReleaseHandle();
 			}
-			IntPtr newHandle = (IntPtr)Win32.FindWindowEx((int)paneParent(), 0, "_WwG", null);
+			IntPtr newHandle = (IntPtr)Win32.FindWindowEx((int)wwb, 0, "_WwG", null);
 			if(newHandle == IntPtr.Zero)
 				return;
 			windows.Remove(this);
