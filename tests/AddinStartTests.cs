@@ -237,14 +237,26 @@ namespace DradaZo.Tests
 			StartLicence(out result, out created).Shutdown();
 			Age(31);
 
-			Load();
-			CommandBarButton button = Find("Ink Annotations", OfficeControlTags.ToggleGesturesTag);
-			Click<ExpiredDlg>(button);
-			Assert.Equal(1, dialogsClosed);
-			Assert.Equal("InkGestures License Expired", dialogText);
-			Assert.False(GesturesOn);
-			Assert.Equal("Start Gesturing", button.Caption);
-			Unload();
+			Options.SaveEnableGesturesOnLaunch(true);
+			try
+			{
+				Load();
+				word.Documents.Add(ref M, ref M, ref M, ref M);	// a document window activates
+				Pump();
+				Assert.False(GesturesOn);	// the launch option does not pass the expired trial
+				CommandBarButton button = Find("Ink Annotations", OfficeControlTags.ToggleGesturesTag);
+				Assert.Equal("Start Gesturing", button.Caption);
+				Click<ExpiredDlg>(button);
+				Assert.Equal(1, dialogsClosed);
+				Assert.Equal("InkGestures License Expired", dialogText);
+				Assert.False(GesturesOn);
+				Assert.Equal("Start Gesturing", button.Caption);
+				Unload();
+			}
+			finally
+			{
+				Options.SaveEnableGesturesOnLaunch(false);
+			}
 
 			Age(-31);	// the clock put back
 			LicensedApp app = StartLicence(out result, out created);

@@ -152,7 +152,7 @@ namespace DradaZo.InkGestures
 					else if(enableOnFirstActivate || isFirstRun)	// first window open, always set back to inactive
 					{
 						isFirstRun = false;
-						if(enableOnFirstActivate)
+						if(enableOnFirstActivate && !addinExpired)
 						{
 							enableGestures(true);
 						}
@@ -168,7 +168,7 @@ namespace DradaZo.InkGestures
 			else if(enableOnFirstActivate || isFirstRun)	// first window open, always set back to inactive
 			{
 				isFirstRun = false;
-				if(enableOnFirstActivate)
+				if(enableOnFirstActivate && !addinExpired)
 				{
 					enableGestures();
 				}
