@@ -139,6 +139,11 @@ namespace DradaZo.Tests
 					new Point[] { new Point(r.Left + 4, r.Bottom - 2), new Point(r.Left + 5, r.Bottom - 2) });
 				Assert.Contains("lazy dog!", Now);
 
+				// a period a little right of a paragraph's last character ends that paragraph
+				r = At("it.");
+				Draw(".", new Point[] { new Point(r.Right + r.Width / 4, r.Bottom - 2), new Point(r.Right + r.Width / 4 + 1, r.Bottom - 2) });
+				Assert.Contains("in it..\r", Now);
+
 				// an application gesture acts at once
 				r = At("jumps");
 				WordRun.Mean("gesture Scratchout");

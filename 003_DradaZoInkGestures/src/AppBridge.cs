@@ -96,7 +96,7 @@ namespace DradaZo.InkGestures
 				return -1;
 			int pos = r.Start;
 			Rectangle c = InkRect(CharRange(pos));
-			if (x > c.Left + c.Width / 2 && pos < Document.Content.End - 1)
+			if (x > c.Left + c.Width / 2 && pos < Document.Content.End - 1 && CharRange(pos).Text != "\r")
 				pos++;
 			return pos;
 		}
