@@ -37,18 +37,6 @@ namespace DradaZo.Tests
 			return false;
 		}
 
-		// Pumps this thread's messages until done() holds (20 s at most).
-		internal static void WaitFor(Func<bool> done)
-		{
-			Stopwatch sw = Stopwatch.StartNew();
-			while (!done())
-			{
-				Assert.True(sw.Elapsed.TotalSeconds < 20, "timed out");
-				Application.DoEvents();
-				System.Threading.Thread.Sleep(50);
-			}
-		}
-
 		[Fact]
 		public void RunReportListsTheReportAndShowsResults()
 		{
@@ -60,14 +48,27 @@ namespace DradaZo.Tests
 					form.Show();
 					ListBox list = form.Controls.OfType<ListBox>().Single();
 					Button run = form.Controls.OfType<Button>().Single(b => b.Text == "Run Report");
+					string[] lines = null, shown = null;
+					Timer t = new Timer();
+					t.Interval = 200;
+					t.Tick += delegate
+					{
+						// the prompt, then the Results window; both are modal
+						Results results = Application.OpenForms.OfType<Results>().FirstOrDefault();
+						if (results == null || !results.Visible)
+						{
+							Answer(form.Text, "OK");
+							return;
+						}
+						t.Stop();
+						lines = list.Items.Cast<string>().ToArray();
+						shown = results.Controls.OfType<ListBox>().Single().Items.Cast<string>().ToArray();
+						Answer(results.Text, "OK");
+					};
+					t.Start();
 					run.PerformClick();
-					WaitFor(() => Answer(form.Text, "OK"));
-					Results results = null;
-					WaitFor(() => (results = Application.OpenForms.OfType<Results>().FirstOrDefault()) != null && results.Visible);
-					string[] lines = list.Items.Cast<string>().ToArray();
-					string[] shown = results.Controls.OfType<ListBox>().Single().Items.Cast<string>().ToArray();
-					Answer(results.Text, "OK");
-					WaitFor(() => run.Enabled);
+					t.Dispose();
+					Assert.True(run.Enabled);
 
 					Assert.StartsWith("Word version: 11.0 build ", lines[1]);
 					// The GAC as the runtime's GAC reader lists it, by full name.

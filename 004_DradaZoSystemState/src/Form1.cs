@@ -157,10 +157,9 @@ namespace DradaZo.SystemState
 		private void button1_Click(object sender, System.EventArgs e) 
 		{
 			restoreCursor = this.Cursor;
-			// The report runs on its own thread, so this handler returns at once while Word starts
-			// and the registry and GAC are read.
-			Thread t = new Thread (new ThreadStart(this.runReport));
-			t.Start();
+			// The report runs on the window's own thread, as from Save Report: it fills the list and
+			// shows the prompt and the Results window, which no other thread may touch.
+			runReport();
 		}
 
 		private void enumerateGac()
@@ -517,7 +516,7 @@ namespace DradaZo.SystemState
 			listBox1.Items.Add(msg);
 		}
 
-		//This is the function that runs on the thread that does all enumeration and display of data
+		//This is the function that does all enumeration and display of data
 		private void runReport() 
 		{
 			runReportBtn.Enabled = false;
