@@ -1,6 +1,8 @@
 using System;
 using System.Diagnostics;
+using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using DradaZo.InkGestures;
@@ -107,15 +109,21 @@ namespace DradaZo.Tests
 			return (CommandBarButton)word.CommandBars[bar].FindControl(M, M, tag, M, M);
 		}
 
-		// Clicks the button; a modal dialog T that opens meanwhile is closed (its text kept) instead
-		// of waiting for a person.
-		void Click<T>(CommandBarButton button) where T : Form
+		// Clicks the button; a modal dialog T that opens meanwhile is answered by answer, or closed
+		// (its text kept), instead of waiting for a person.
+		void Click<T>(CommandBarButton button, Action<T> answer = null) where T : Form
 		{
 			Timer t = new Timer();
 			t.Interval = 200;
 			t.Tick += delegate {
 				foreach (Form f in Application.OpenForms)
-					if (f is T && f.Visible) { dialogsClosed++; dialogText = f.Text; f.Close(); break; }
+					if (f is T && f.Visible)
+					{
+						dialogsClosed++;
+						dialogText = f.Text;
+						if (answer != null) answer((T)f); else f.Close();
+						break;
+					}
 			};
 			t.Start();
 			try { button.Execute(); Pump(); }
@@ -166,6 +174,67 @@ namespace DradaZo.Tests
 			finally
 			{
 				Options.SaveShowIntroDlg(showIntro);
+			}
+		}
+
+		// A control of the dialog by its designer name.
+		static T Named<T>(Form dlg, string name) where T : Control
+		{
+			return (T)dlg.Controls.Find(name, true).Single();
+		}
+
+		static void Check(CheckedListBox list, string gesture, bool on)
+		{
+			list.SetItemChecked(list.Items.IndexOf(gesture), on);
+		}
+
+		[Fact]
+		public void OptionsDialogOkSavesAndAppliesCancelChangesNothing()
+		{
+			try
+			{
+				Load();
+				CommandBarButton options = Find("Tools", OfficeControlTags.OptionsMenuTag);
+				Click<OptionsDlg>(options, dlg => {
+					dlg.PenColor = Color.Blue;	// as the colour dialog's OK sets it
+					Named<CheckBox>(dlg, "checkBoxShowFeedback").Checked = true;
+					Check(Named<CheckedListBox>(dlg, "checkedListBoxGestures"), "Underline", false);
+					Named<Button>(dlg, "okBtn").PerformClick();
+				});
+				Assert.Equal(1, dialogsClosed);
+				Assert.Equal(Color.Blue.ToArgb(), Options.ReadColor().ToArgb());
+				Assert.Equal(Color.Blue.ToArgb(), GesturesInkOverlay.GetInstance().DefaultDrawingAttributes.Color.ToArgb());
+				Assert.True(Options.GetShowFeedback());
+				string enabled = Options.ReadEnabledGestures();
+				Assert.DoesNotContain(((int)AppOptions.GestureEnum.Underline).ToString(), enabled.Split(';'));
+				Assert.Contains(((int)AppOptions.GestureEnum.Italics).ToString(), enabled.Split(';'));
+
+				bool? feedbackShown = null, underlineShown = null;
+				Click<OptionsDlg>(options, dlg => {
+					CheckBox feedback = Named<CheckBox>(dlg, "checkBoxShowFeedback");
+					CheckedListBox gestures = Named<CheckedListBox>(dlg, "checkedListBoxGestures");
+					feedbackShown = feedback.Checked;
+					underlineShown = gestures.GetItemChecked(gestures.Items.IndexOf("Underline"));
+					dlg.PenColor = Color.Green;
+					feedback.Checked = false;
+					Check(gestures, "Italics", false);
+					Named<Button>(dlg, "buttonCancel").PerformClick();
+				});
+				Assert.Equal(2, dialogsClosed);
+				Assert.True(feedbackShown);		// the dialog opens with what OK applied
+				Assert.False(underlineShown);
+				Assert.Equal(Color.Blue.ToArgb(), Options.ReadColor().ToArgb());
+				Assert.Equal(Color.Blue.ToArgb(), GesturesInkOverlay.GetInstance().DefaultDrawingAttributes.Color.ToArgb());
+				Assert.True(Options.GetShowFeedback());
+				Assert.Equal(enabled, Options.ReadEnabledGestures());
+				Unload();
+			}
+			finally
+			{
+				using (RegistryKey k = Registry.CurrentUser.CreateSubKey(@"Software\DradaZo\InkGestures"))
+					foreach (string name in new[] { Options.PenColorKey, Options.ShowFeedbackKey, Options.EnabledGesturesKey })
+						k.DeleteValue(name, false);
+				GesturesInkOverlay.SetPenColor(Options.DefaultPenColor);
 			}
 		}
 

@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using DradaZo.InkGestures;
+using Microsoft.Ink;
 using Microsoft.Office.Interop.Word;
 using Microsoft.Win32;
 using Xunit;
@@ -150,6 +151,22 @@ namespace DradaZo.Tests
 				WordRun.Pen(Path(Enumerable.Range(0, 6).Select(k => new Point(k % 2 == 0 ? r.Left : r.Right, r.Top + 3 + 2 * k)).ToArray()));
 				Assert.StartsWith("The quick brown fox over the", Now);
 			}
+		}
+
+		[Fact]
+		public void CurvedLineIsAnUnderlineAndALoopCrossingItselfNearBothEndsIsAClosedShape()
+		{
+			// the recognizer's line and closed-shape rules use neither the document nor the options
+			GestureRecognizer recognizer = new GestureRecognizer(null, null);
+			Stroke line = new Ink().CreateStroke(Enumerable.Range(0, 151).Select(i => new Point(i * 26, (int)(80 * Math.Sin(i / 60.0)))).ToArray());
+			Assert.True(recognizer.IsHorizontalLine(line));
+			Assert.False(recognizer.IsClosedShape(line));
+
+			// an ellipse drawn on past its start and across it, as a hand closes a circle
+			Stroke loop = new Ink().CreateStroke(Enumerable.Range(0, 121).Select(i => -Math.PI / 2 - i * 2 * Math.PI * 1.12 / 120)
+				.Select((a, i) => new Point((int)(1000 * (0.95 + 0.1 * Math.Sin(Math.PI * i / 120)) * Math.Cos(a)),
+					(int)(400 * (0.95 + 0.1 * Math.Sin(Math.PI * i / 120)) * Math.Sin(a)))).ToArray());
+			Assert.True(recognizer.IsClosedShape(loop));
 		}
 
 		[Fact]
