@@ -163,9 +163,11 @@ namespace DradaZo.Tests
 			Assert.False(recognizer.IsClosedShape(line));
 
 			// an ellipse drawn on past its start and across it, as a hand closes a circle
-			Stroke loop = new Ink().CreateStroke(Enumerable.Range(0, 121).Select(i => -Math.PI / 2 - i * 2 * Math.PI * 1.12 / 120)
-				.Select((a, i) => new Point((int)(1000 * (0.95 + 0.1 * Math.Sin(Math.PI * i / 120)) * Math.Cos(a)),
-					(int)(400 * (0.95 + 0.1 * Math.Sin(Math.PI * i / 120)) * Math.Sin(a)))).ToArray());
+			Stroke loop = new Ink().CreateStroke(Enumerable.Range(0, 121).Select(i =>
+			{
+				double a = -Math.PI / 2 - i * 2 * Math.PI * 1.12 / 120, r = 0.95 + 0.1 * Math.Sin(Math.PI * i / 120);
+				return new Point((int)(1000 * r * Math.Cos(a)), (int)(400 * r * Math.Sin(a)));
+			}).ToArray());
 			Assert.True(recognizer.IsClosedShape(loop));
 		}
 
