@@ -37,6 +37,29 @@ namespace DradaZo.Tests
 			return false;
 		}
 
+		// Clicks Run Report, answering the prompt, the Results window and any other box with OK;
+		// gives the report's lines and what the Results window showed.
+		static string[] RunReport(Form1 form, out string[] shown)
+		{
+			string[] seen = null;
+			Timer t = new Timer();
+			t.Interval = 200;
+			t.Tick += delegate
+			{
+				foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f != form && f.Visible).ToArray())
+				{
+					if (f is Results && seen == null)
+						seen = f.Controls.OfType<ListBox>().Single().Items.Cast<string>().ToArray();
+					Answer(f.Text, "OK");
+				}
+			};
+			t.Start();
+			form.Controls.OfType<Button>().Single(b => b.Text == "Run Report").PerformClick();
+			t.Dispose();
+			shown = seen;
+			return form.Controls.OfType<ListBox>().Single().Items.Cast<string>().ToArray();
+		}
+
 		[Fact]
 		public void RunReportListsTheReportAndShowsResults()
 		{
@@ -46,28 +69,9 @@ namespace DradaZo.Tests
 				using (Form1 form = new Form1())
 				{
 					form.Show();
-					ListBox list = form.Controls.OfType<ListBox>().Single();
 					Button run = form.Controls.OfType<Button>().Single(b => b.Text == "Run Report");
-					string[] lines = null, shown = null;
-					Timer t = new Timer();
-					t.Interval = 200;
-					t.Tick += delegate
-					{
-						// the prompt, then the Results window; both are modal
-						Results results = Application.OpenForms.OfType<Results>().FirstOrDefault();
-						if (results == null || !results.Visible)
-						{
-							Answer(form.Text, "OK");
-							return;
-						}
-						t.Stop();
-						lines = list.Items.Cast<string>().ToArray();
-						shown = results.Controls.OfType<ListBox>().Single().Items.Cast<string>().ToArray();
-						Answer(results.Text, "OK");
-					};
-					t.Start();
-					run.PerformClick();
-					t.Dispose();
+					string[] shown;
+					string[] lines = RunReport(form, out shown);
 					Assert.True(run.Enabled);
 
 					Assert.StartsWith("Word version: 11.0 build ", lines[1]);
@@ -81,11 +85,20 @@ namespace DradaZo.Tests
 					Assert.DoesNotContain("GestureLogger.dll is missing", state);
 					Assert.Contains("System is a Tablet PC", state);
 					Assert.Contains("InkGestures.dll is missing", shown);
+
+					// Without Word (COM refuses its class) the report still runs, says so, and can run again.
+					Environment.SetEnvironmentVariable("WORD_INSTALLED", "0");
+					lines = RunReport(form, out shown);
+					Assert.True(run.Enabled);
+					Assert.Equal("Unable to create Word.Application object", lines[1]);
+					Assert.Contains("You do not appear to have Microsoft Word installed on your system.\nInkGestures requires Microsoft Word to run.", lines);
+					Assert.Contains("InkGestures requires Microsoft Word to run.", shown);
 				}
 			}
 			finally
 			{
 				Environment.SetEnvironmentVariable("TABLET_PC", null);
+				Environment.SetEnvironmentVariable("WORD_INSTALLED", null);
 			}
 		}
 

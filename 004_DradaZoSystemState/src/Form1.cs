@@ -301,9 +301,7 @@ namespace DradaZo.SystemState
 			wordAddins.Clear();
 			RegistryKey keyWordAddins = null;
 			try {
-				keyWordAddins = Registry.LocalMachine.OpenSubKey("SOFTWARE")
-					?.OpenSubKey("Microsoft")?.OpenSubKey("Office")
-					?.OpenSubKey("Word")?.OpenSubKey("Addins");
+				keyWordAddins = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Office\Word\Addins");
 			}
 			catch (SecurityException) 
 			{
@@ -345,9 +343,11 @@ namespace DradaZo.SystemState
 					// "HKEY_LOCAL_MACHINE\SOFTWARE\Microsoft\Office\Word\Addins\X values: A=1 B=2
 					// ".
 					wordAddins.Add(keyAddin.Name + values);
+					keyAddin.Close();
 
 				}
 			}
+			keyWordAddins.Close();
 
 
 		}
@@ -356,9 +356,7 @@ namespace DradaZo.SystemState
 			runtimes.Clear();
 			RegistryKey keyPolicy = null;
 			try {
-				keyPolicy = Registry.LocalMachine.OpenSubKey("SOFTWARE")
-					?.OpenSubKey("Microsoft")?.OpenSubKey(".NETFramework")
-					?.OpenSubKey("policy");
+				keyPolicy = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\.NETFramework\policy");
 			}
 			catch (SecurityException) 
 			{
@@ -404,11 +402,13 @@ namespace DradaZo.SystemState
 							foreach (string v in valueNames) 
 								values = values + v + "=" + keyOffice.GetValue(v);
 							runtimes.Add(keyOffice.Name + values);
+							keyOffice.Close();
 						}
 					}
 				}
 
 			}
+			keyPolicy.Close();
 		}
 
 		private void findCultureInfo()
@@ -430,8 +430,9 @@ namespace DradaZo.SystemState
 				// Start Word
 				try 
 				{
-					// Starts Word through COM. Exceptions other than FileNotFoundException pass to
-					// runReport, which abandons the report.
+					// Starts Word through COM. A COM failure (Word not installed) leaves wordVersion
+					// null; other exceptions besides FileNotFoundException pass to runReport, which
+					// abandons the report.
 					wordApp = new Word.ApplicationClass();
 					//create a Word application object	
 					if (wordApp != null) 
@@ -460,6 +461,9 @@ namespace DradaZo.SystemState
 				errorStrings.Add("Office PIAs appear to be missing");
 				errorStrings.Add("Unable to create a Word.Application object");
 			}
+			catch (COMException)
+			{
+			}
 
 		} //findWordVersion
 
@@ -472,12 +476,8 @@ namespace DradaZo.SystemState
 				RegistryKey keyArp;
 				try
 				{
-					keyArp = Registry.LocalMachine.OpenSubKey("Software")
-						.OpenSubKey("Microsoft")
-						.OpenSubKey("Windows")
-						.OpenSubKey("CurrentVersion")
-						.OpenSubKey("App Management")
-						.OpenSubKey("ARPCache");
+					keyArp = Registry.LocalMachine.OpenSubKey(
+						@"Software\Microsoft\Windows\CurrentVersion\App Management\ARPCache");
 
 					string[] arpKeyNames = keyArp.GetSubKeyNames();
 					foreach (string arpKeyName in arpKeyNames)
@@ -488,6 +488,7 @@ namespace DradaZo.SystemState
 							hasHotFix = true;
 						}
 					}
+					keyArp.Close();
 
 				}
 				catch (Exception)
@@ -575,6 +576,8 @@ namespace DradaZo.SystemState
 			{
 				MessageBox.Show("Unable to generate report. " +
 					"Exception encountered while collecting dataa: " + ex.Message);
+				runReportBtn.Enabled = true;
+				saveReportBtn.Enabled = true;
 				return;
 			}
 

@@ -45,6 +45,9 @@ namespace Microsoft.Office.Interop.Word
 
         public ApplicationClass()
         {
+            // WORD_INSTALLED=0: a machine without Word, where COM refuses the class (not registered).
+            if (Environment.GetEnvironmentVariable("WORD_INSTALLED") == "0")
+                throw new COMException("Class not registered", unchecked((int)0x80040154));
             Win32Stub.WindowSystem.Install();
             bars.Dirty = () => normal.Saved = false;
             normal.save = bars.Save;
