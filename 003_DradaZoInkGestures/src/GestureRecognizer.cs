@@ -318,8 +318,10 @@ namespace DradaZo.InkGestures
                     // TopString is the recognizer's best guess with no confidence check, so any
                     // text that recognizes without error is accepted.
                     args = rs.TopString;
+                    rc.Dispose();
                     return true;
                 }
+                rc.Dispose();
             }
 
             return false;
@@ -334,9 +336,11 @@ namespace DradaZo.InkGestures
             if (recognitionStatus == RecognitionStatus.NoError)
             {
                 args = rs.TopString;
+                rc.Dispose();
                 return true;
             }
 
+            rc.Dispose();
             return false;
         }
 
@@ -411,12 +415,10 @@ namespace DradaZo.InkGestures
                     // A period, comma, colon or semicolon wider than 500 ink units is taken as
                     // part of a larger drawing, not as punctuation.
                     if (bounds1.Width > 500)
-                        return false;
+                        rc1 = false;
                 }
 
             }
-            // The early return above leaves rc undisposed. Only this path frees the recognizer
-            // context.
             rc.Dispose();
             return rc1;
         }

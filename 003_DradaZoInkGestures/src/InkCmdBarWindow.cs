@@ -145,7 +145,11 @@ public partial class InkCmdBarWindow: CmdBarWindow {
          point.x = Win32.Lowword(lParam);
          point.y = Win32.Highword(lParam);
          Win32.ClientToScreen(Handle, ref point);
-         object btn = inkBtn.accHitTest(point.x, point.y);
+         object btn = null;
+         try {
+            btn = inkBtn.accHitTest(point.x, point.y);
+         } catch(System.Runtime.InteropServices.COMException) {
+         }
          if(btn != null) {
             OnInkBtnClick();
          }
@@ -160,7 +164,11 @@ public partial class InkCmdBarWindow: CmdBarWindow {
          pos.x = Win32.Lowword(lParam);
          pos.y = Win32.Highword(lParam);
          Win32.ClientToScreen(Handle, ref pos);
-         object btn = eraserBtn.accHitTest(pos.x, pos.y);
+         object btn = null;
+         try {
+            btn = eraserBtn.accHitTest(pos.x, pos.y);
+         } catch(System.Runtime.InteropServices.COMException) {
+         }
          if (btn != null) {
             OnEraserBtnClick();
          }

@@ -29,6 +29,7 @@ namespace DradaZo.InkGestures
 		{
 			inkBtnDown = false;
 			eraserBtnDown = false;
+			penBtnDown = false;
 			CommandBarPopup popup = OfficeControls.InkDrawingWritingPenBtn;
 			if(popup != null)
 			{
@@ -73,7 +74,12 @@ namespace DradaZo.InkGestures
 				pt.x = Win32.Lowword(lParam);
 				pt.y = Win32.Highword(lParam);
 				Win32.ClientToScreen(Handle, ref pt);
-				object ink = popup.accHitTest(pt.x, pt.y);
+				object ink = null;
+				try
+				{
+					ink = popup.accHitTest(pt.x, pt.y);
+				}
+				catch(COMException){}
 				if(ink != null)
 				{
 					OnDrawingInkBtnClick();

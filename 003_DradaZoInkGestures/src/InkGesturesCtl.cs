@@ -463,7 +463,7 @@ namespace DradaZo.InkGestures
 			if(go.CollectingInk)
 			{
 				enableFailed("");
-				return enabled;
+				return activeWindow.Active;
 			}
 			
 			// hide insertion point tip
@@ -628,6 +628,7 @@ namespace DradaZo.InkGestures
 					result = wnd.ShowDialog(new IWin32WindowWrapper(handle));
 				else
 					result = wnd.ShowDialog();
+				wnd.Dispose();
 			}
 		}
 
@@ -1008,6 +1009,7 @@ namespace DradaZo.InkGestures
 					appOptions.Save();
 					this.addinExpired = optionsDlg.AddinExpired;
 				}
+				optionsDlg.Dispose();
 			}
 		}
 

@@ -22,7 +22,7 @@ namespace DradaZo.InkGestures
 		private bool onlyFirstSlideShown = true;
 
         int SlideNdx = 0;
-        int NumSlides = 5;
+        int NumSlides = 6;
 		/// <summary> 
 		/// Required designer variable.
 		/// </summary>
@@ -224,7 +224,10 @@ namespace DradaZo.InkGestures
 
 						//This is where we get an Image.
 	                    Image backImg = new Bitmap(loadPath);
+                        Image oldImg = this.BackgroundImage;
                         this.BackgroundImage = backImg;                    
+                        if (oldImg != null)
+                            oldImg.Dispose();
 				}
 
 				catch (Exception)
@@ -287,7 +290,7 @@ namespace DradaZo.InkGestures
 		{
 			this.buttonPrev.Enabled = SlideNdx > 0;
 			this.buttonNext.Enabled = SlideNdx < NumSlides -1;
-			// With 5 slides, the arrow is hidden only on index 4.
+			// With 6 slides, the arrow is hidden only on index 5.
 			this.buttonArrowNext.Visible = SlideNdx < NumSlides - 1;
 			if (onlyFirstSlideShown)
 				this.buttonOK.Text = "Skip Tutorial";

@@ -658,10 +658,7 @@ namespace DradaZo.InkGestures
         {
           // CreateSubKey opens each level if it exists and creates it otherwise. The path is
           // HKCU\Software\DradaZo\InkGestures, opened writable.
-          appRegKey = Registry.CurrentUser.
-          CreateSubKey("Software").
-          CreateSubKey("DradaZo").
-          CreateSubKey("InkGestures");
+          appRegKey = Registry.CurrentUser.CreateSubKey(@"Software\DradaZo\InkGestures");
         }
         catch(System.ArgumentNullException)
         {}
@@ -739,10 +736,7 @@ namespace DradaZo.InkGestures
         // Open application registry key  
         try
         {
-          appRegKey = Registry.CurrentUser.
-          CreateSubKey("Software").
-          CreateSubKey("DradaZo").
-          CreateSubKey("InkGestures");
+          appRegKey = Registry.CurrentUser.CreateSubKey(@"Software\DradaZo\InkGestures");
         }
         catch(System.ArgumentNullException)
         {}

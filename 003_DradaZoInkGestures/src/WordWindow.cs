@@ -265,6 +265,7 @@ namespace DradaZo.InkGestures {
 			using(new EnableThemingInScope(true)) {
 				IntroWindow wnd = new IntroWindow();
 				wnd.ShowDialog(new IWin32WindowWrapper(mainWindowHandle));
+				wnd.Dispose();
 			}
 		}
 

@@ -27,9 +27,13 @@ namespace DradaZo.InkGestures
         /// </summary>
         public static CommandBar InkCmdBar
         {
-            // Unlike the other getters, this does not check Connect.Word for null first.
             get
             {
+                if (Connect.Word == null)
+                {
+                    Trace.WriteLine("InkCmdBar: Connect.Word is null");
+                    return null;
+                }
                 CommandBars cmdbars = Connect.Word.CommandBars;
                 
                 object cmdBarName = InkGesturesStrings.InkAnnotationsCommandBarString;
