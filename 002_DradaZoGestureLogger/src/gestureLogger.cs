@@ -83,6 +83,7 @@ namespace DradaZo.GestureLogger
             ink.AddStrokesAtRectangle(strokes, strokes.GetBoundingBox());
 
             DefaultLogData data = new DefaultLogData(win, ink.Save(PersistenceFormat.InkSerializedFormat), action);
+            ink.Dispose();
             // Entries accumulate in memory for the recorder's lifetime because every persist
             // writes them all again.
             logList.Add(data);
@@ -93,8 +94,8 @@ namespace DradaZo.GestureLogger
             // FileMode.Create truncates, so each call rewrites the whole log; the file always
             // holds every entry recorded so far as one serialized list.
             FileStream fws = new FileStream(filePath, FileMode.Create, FileAccess.Write, FileShare.None, 1024);
-            bf.Serialize(fws, logList);
-            fws.Flush(); fws.Close();
+            try { bf.Serialize(fws, logList); fws.Flush(); }
+            finally { fws.Close(); }
         }
     }
 

@@ -231,9 +231,7 @@ public class Uninstaller1 : System.Configuration.Install.Installer
         try
         {
             // CreateSubKey opens each key if it exists and creates it if not.
-            key = 
-                Registry.CurrentUser.CreateSubKey("Software").
-                CreateSubKey("DradaZo").CreateSubKey("InkGestures");
+            key = Registry.CurrentUser.CreateSubKey(@"Software\DradaZo\InkGestures");
         }
         catch (ArgumentNullException)
         {

@@ -7,7 +7,7 @@ using System.IO;
 namespace Microsoft.Ink {
 	public enum PersistenceFormat { InkSerializedFormat }
 
-	public class Ink {
+	public class Ink : IDisposable {
 		List<Stroke> strokes = new List<Stroke>();
 		int nextId = 1;
 
@@ -101,6 +101,11 @@ namespace Microsoft.Ink {
 			}
 			w.Flush();
 			return m.ToArray();
+		}
+
+		// The stand-in holds no unmanaged ink; disposing drops its strokes.
+		public void Dispose() {
+			strokes.Clear();
 		}
 
 		// Adds the strokes saved by Save.
