@@ -363,8 +363,7 @@ namespace DradaZo.InkGestures
 
         public Point MidPoint(Rectangle bounds)
         {
-            Point pt = new Point((bounds.Left + bounds.Right) / 2, (bounds.Top + bounds.Bottom) / 2);
-            return pt;
+            return new Point((bounds.Left + bounds.Right) / 2, (bounds.Top + bounds.Bottom) / 2);
         }
 
         /// <summary>
@@ -533,7 +532,7 @@ namespace DradaZo.InkGestures
                         pt3 = pts[(int)cusps[2]];
                         pt4 = pts[(int)cusps[3]];
                         pt5 = pts[(int)cusps[4]];
-                        pt6 = pts[(int)pts.Length - 1];
+                        pt6 = pts[pts.Length - 1];
                         break;
                 }
 
@@ -1252,7 +1251,7 @@ namespace DradaZo.InkGestures
                 return false;
             // The zero-width check keeps a vertical line from being rejected by the ratio test.
             // The only thing that rejects a zero-width stroke here is a height under 50.
-            if (ht < 50 || (r.Width != 0 && (float)r.Width / (float)ht < 1))
+            if (ht < 50 || (r.Width != 0 && (float)r.Width / ht < 1))
                 return false;
             if (pCusps.Length >= 4)
             {

@@ -185,7 +185,7 @@ public partial class InkCmdBarWindow: CmdBarWindow {
    public static InkCmdBarWindow GetFloatingCmdBarWindow(CommandBar cmdBar) {
       // Searches top-level windows for the floating toolbar by class and caption, and returns null
       // when it is not floating.
-      IntPtr handle = (IntPtr) Win32.FindWindowEx((int)(IntPtr)0, 0, "msoCommandBar", InkGesturesStrings.InkAnnotationsCommandBarString);
+      IntPtr handle = (IntPtr) Win32.FindWindowEx(0, 0, "msoCommandBar", InkGesturesStrings.InkAnnotationsCommandBarString);
       InkCmdBarWindow icbar = inkCmdBarWindows[handle] as InkCmdBarWindow;
       if (icbar != null) {
          if (icbar.Handle == (IntPtr)0) {
@@ -206,23 +206,23 @@ public partial class InkCmdBarWindow: CmdBarWindow {
    public static InkCmdBarWindow GetDockedCmdBarWindow(IntPtr handle, CommandBar cmdBar) {
       // Dock sides are searched in the order left, right, top, bottom, and the first match is
       // used.
-      IntPtr dock = (IntPtr) Win32.FindWindowEx((int)(IntPtr)handle, 0, "MsoCommandBarDock", "MsoDockLeft");
+      IntPtr dock = (IntPtr) Win32.FindWindowEx((int)handle, 0, "MsoCommandBarDock", "MsoDockLeft");
       if (dock == IntPtr.Zero) {
          return null;
       }
-      IntPtr bar = (IntPtr) Win32.FindWindowEx((int)(IntPtr)dock, 0, "MsoCommandBar", InkGesturesStrings.InkAnnotationsCommandBarString);
+      IntPtr bar = (IntPtr) Win32.FindWindowEx((int)dock, 0, "MsoCommandBar", InkGesturesStrings.InkAnnotationsCommandBarString);
 
       if (bar == IntPtr.Zero) {
-         dock = (IntPtr) Win32.FindWindowEx((int)(IntPtr)handle, 0, "MsoCommandBarDock", "MsoDockRight");
-         bar = (IntPtr) Win32.FindWindowEx((int)(IntPtr)dock, 0, "MsoCommandBar", InkGesturesStrings.InkAnnotationsCommandBarString);
+         dock = (IntPtr) Win32.FindWindowEx((int)handle, 0, "MsoCommandBarDock", "MsoDockRight");
+         bar = (IntPtr) Win32.FindWindowEx((int)dock, 0, "MsoCommandBar", InkGesturesStrings.InkAnnotationsCommandBarString);
       }
       if (bar == IntPtr.Zero) {
-         dock = (IntPtr) Win32.FindWindowEx((int)(IntPtr)handle, 0, "MsoCommandBarDock", "MsoDockTop");
-         bar = (IntPtr) Win32.FindWindowEx((int)(IntPtr)dock, 0, "MsoCommandBar", InkGesturesStrings.InkAnnotationsCommandBarString);
+         dock = (IntPtr) Win32.FindWindowEx((int)handle, 0, "MsoCommandBarDock", "MsoDockTop");
+         bar = (IntPtr) Win32.FindWindowEx((int)dock, 0, "MsoCommandBar", InkGesturesStrings.InkAnnotationsCommandBarString);
       }
       if (bar == IntPtr.Zero) {
-         dock = (IntPtr) Win32.FindWindowEx((int)(IntPtr)handle, 0, "MsoCommandBarDock", "MsoDockBottom");
-         bar = (IntPtr) Win32.FindWindowEx((int)(IntPtr)dock, 0, "MsoCommandBar", InkGesturesStrings.InkAnnotationsCommandBarString);
+         dock = (IntPtr) Win32.FindWindowEx((int)handle, 0, "MsoCommandBarDock", "MsoDockBottom");
+         bar = (IntPtr) Win32.FindWindowEx((int)dock, 0, "MsoCommandBar", InkGesturesStrings.InkAnnotationsCommandBarString);
       }
       if (bar != IntPtr.Zero) {
          InkCmdBarWindow icbar = inkCmdBarWindows[bar] as InkCmdBarWindow;

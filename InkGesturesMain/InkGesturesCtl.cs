@@ -622,12 +622,11 @@ namespace DradaZo.InkGestures
 			using (new EnableThemingInScope(true))
 			{
 				IntroWindow wnd = new IntroWindow();
-				DialogResult result;
 				IntPtr handle = getOwnerWindowHandle();
 				if (handle != IntPtr.Zero)
-					result = wnd.ShowDialog(new IWin32WindowWrapper(handle));
+					wnd.ShowDialog(new IWin32WindowWrapper(handle));
 				else
-					result = wnd.ShowDialog();
+					wnd.ShowDialog();
 				wnd.Dispose();
 			}
 		}
@@ -862,10 +861,7 @@ namespace DradaZo.InkGestures
 						disposeWordWindow(ww);
 				}
 				// nuke static object
-				{
-					GestureMgr gm = GestureMgr.GetInstance();
-					gm.Dispose();
-				}
+				GestureMgr.GetInstance().Dispose();
 			}
 		}
 
@@ -899,7 +895,7 @@ namespace DradaZo.InkGestures
 			{
 				showIntroWindowNow = false;
 				if(activeWindow != null)
-					Win32.PostMessage(activeWindow.Handle, 1026, 0, 0);
+					Win32.PostMessage(activeWindow.Handle, WordWindow.WM_SHOWINTRO, 0, 0);
 			}
 		}
 

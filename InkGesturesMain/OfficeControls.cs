@@ -64,10 +64,7 @@ namespace DradaZo.InkGestures
                     // FindControl is given the control type and id; the tag and visibility
                     // arguments are left open, and false limits the search to this bar without
                     // going into popups.
-                    CommandBarButton btn = inkCmdBar.FindControl(MsoControlType.msoControlButton, 9524   /* control id */, InkCmdBarConstants.NULL, InkCmdBarConstants.NULL, false) as CommandBarButton;
-                
-
-                return btn;
+                    return inkCmdBar.FindControl(MsoControlType.msoControlButton, InkCmdBarConstants.changeStatusBtnId, InkCmdBarConstants.NULL, InkCmdBarConstants.NULL, false) as CommandBarButton;
             }
         }
 
@@ -90,9 +87,7 @@ namespace DradaZo.InkGestures
                     Trace.WriteLine("DrawingStatusBtn: command bar is null");
                     return null;
                 }
-                CommandBarButton btnFound = cmdbar.FindControl(MsoControlType.msoControlButton, 9438   /* control id */, InkCmdBarConstants.NULL, InkCmdBarConstants.NULL, false) as CommandBarButton;
-
-                return btnFound;
+                return cmdbar.FindControl(MsoControlType.msoControlButton, InkCmdBarConstants.changeDrawingStatusBtnId, InkCmdBarConstants.NULL, InkCmdBarConstants.NULL, false) as CommandBarButton;
             }
         }
 
@@ -119,9 +114,7 @@ namespace DradaZo.InkGestures
                 }
                 // The type is left open here, so any control with this id matches, but the result
                 // is null unless it is a popup.
-                CommandBarPopup btnResult = cmdbar.FindControl(InkCmdBarConstants.NULL, 9122, InkCmdBarConstants.NULL, InkCmdBarConstants.NULL, false) as CommandBarPopup;
-
-                return btnResult;
+                return cmdbar.FindControl(InkCmdBarConstants.NULL, InkCmdBarConstants.penBtnId, InkCmdBarConstants.NULL, InkCmdBarConstants.NULL, false) as CommandBarPopup;
             }
         }
 
@@ -151,10 +144,7 @@ namespace DradaZo.InkGestures
                     return null;
                 }
 
-                CommandBarButton btn = cmdbar.FindControl(MsoControlType.msoControlButton, 7699 /* control id */, InkCmdBarConstants.NULL, InkCmdBarConstants.NULL, false) as CommandBarButton;
-
-
-                return btn;
+                return cmdbar.FindControl(MsoControlType.msoControlButton, InkCommentCmdBarConstants.InkCommentBtnId, InkCmdBarConstants.NULL, InkCmdBarConstants.NULL, false) as CommandBarButton;
             }
         }
 
@@ -184,10 +174,7 @@ namespace DradaZo.InkGestures
 
                 // The type is left open here; a control with this id that is not a plain button
                 // becomes null through the cast.
-                CommandBarButton result = cmdbar.FindControl(InkCmdBarConstants.NULL, 9523 /* control id */, InkCmdBarConstants.NULL, InkCmdBarConstants.NULL, false) as CommandBarButton;
-
-
-                return result;
+                return cmdbar.FindControl(InkCmdBarConstants.NULL, InkCmdBarConstants.eraserBtnId, InkCmdBarConstants.NULL, InkCmdBarConstants.NULL, false) as CommandBarButton;
             }
         }
 
@@ -196,7 +183,7 @@ namespace DradaZo.InkGestures
         {
             // Holds the attached template so the finally block can put its Saved flag back; it
             // stays null when no document is open, and then nothing is restored.
-            object template = null;
+            Template template = null;
             // Defaults to true so that, with no template, nothing is marked dirty by the caption
             // changes below.
             bool saved = true;
@@ -213,7 +200,7 @@ namespace DradaZo.InkGestures
                     // Saved is read before any caption changes, because editing command bar
                     // controls can mark the attached template as changed. A null template counts
                     // as saved.
-                    saved = template == null || ((Template)template).Saved;
+                    saved = template == null || template.Saved;
                 }
 
 
@@ -273,7 +260,7 @@ namespace DradaZo.InkGestures
                 // early return and caught exceptions.
                 if (template!=null)
                 {
-                    ((Template)template).Saved = saved;
+                    template.Saved = saved;
                 }
             }
         }
@@ -597,9 +584,7 @@ namespace DradaZo.InkGestures
 
                     // The last argument true also searches only visible controls, so a hidden
                     // control with this id returns null.
-                    CommandBarButton result = inkCmdBar.FindControl(MsoControlType.msoControlButton, 17 /* control id */, InkCmdBarConstants.NULL /* tag */, InkCmdBarConstants.NULL, true) as CommandBarButton;
-
-                    return result;
+                    return inkCmdBar.FindControl(MsoControlType.msoControlButton, 17 /* control id */, InkCmdBarConstants.NULL /* tag */, InkCmdBarConstants.NULL, true) as CommandBarButton;
                 }
                 catch (Exception e)
                 {
@@ -627,9 +612,7 @@ namespace DradaZo.InkGestures
                     }
 
                     // The lookup covers visible controls only, as in ChartInsertBtn.
-                    CommandBarButton result = insertBar.FindControl(MsoControlType.msoControlButton, 9405 /* control id */, InkCmdBarConstants.NULL /* tag */, InkCmdBarConstants.NULL, true) as CommandBarButton;
-
-                    return result;
+                    return insertBar.FindControl(MsoControlType.msoControlButton, 9405 /* control id */, InkCmdBarConstants.NULL /* tag */, InkCmdBarConstants.NULL, true) as CommandBarButton;
                 }
                 catch (Exception e)
                 {
@@ -655,8 +638,7 @@ namespace DradaZo.InkGestures
                         return null;
                     }
 
-                    CommandBarButton result = bar.FindControl(MsoControlType.msoControlButton, 6547 /* control id */, InkCmdBarConstants.NULL /* tag */, InkCmdBarConstants.NULL, false) as CommandBarButton;
-                    return result;
+                    return bar.FindControl(MsoControlType.msoControlButton, InkCmdBarConstants.markupBtnId, InkCmdBarConstants.NULL /* tag */, InkCmdBarConstants.NULL, false) as CommandBarButton;
                 }
                 catch (Exception e)
                 {

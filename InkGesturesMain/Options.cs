@@ -54,8 +54,7 @@ namespace DradaZo.InkGestures
     private bool readWriteDebug()
     {
       // A missing value turns debug logging off and stores False.
-      bool b =  readBoolOption(WriteDebugLogKey, false);
-      return b;
+      return readBoolOption(WriteDebugLogKey, false);
     }
 
     /// <summary>
@@ -176,8 +175,7 @@ namespace DradaZo.InkGestures
       if (instance == null)
         return false;
       // A missing value means the expired message is shown, and True is stored.
-      bool b = instance.readBoolOption(ShowExpiredMsgKey, true);
-      return b;
+      return instance.readBoolOption(ShowExpiredMsgKey, true);
     }
 
     /// <summary>
@@ -471,8 +469,7 @@ namespace DradaZo.InkGestures
       {
         try
         {
-          bool b = bool.Parse(s);
-          return b;
+          return bool.Parse(s);
         }
         catch(FormatException)
         { }
@@ -506,7 +503,7 @@ namespace DradaZo.InkGestures
       // Boxing an int makes SetValue store a DWORD. readColor casts the value straight back to
       // int, so this entry must stay a DWORD. Color.Red becomes ARGB 0xFFFF0000, which is stored
       // as -65536.
-      writeOption(PenColorKey, (object)intColor);
+      writeOption(PenColorKey, intColor);
     }
 
     /// <summary>

@@ -190,10 +190,7 @@ namespace DradaZo.InkGestures {
 			if(angleAbsDiff > 3.141596)
 				angleAbsDiff = 6.283192 - angleAbsDiff;
 
-			bool isSimilar = angleAbsDiff <= 0.39269999999999994;
-			
-			if(isSimilar) return true;
-			return false;
+			return angleAbsDiff <= 0.39269999999999994;
 		}
 
 		private int DetermineFarthestPtFromConnectLine(Point[] pts, int fromNdx, int toNdx) {

@@ -88,8 +88,7 @@ namespace DradaZo.InkGestures {
 			int totAbsDetlaX = 0;
 
 			for(int i=1; i<ptsLength; i++) {
-				int absDeltaX = Math.Abs(pts[i].X - pts[i-1].X);
-				totAbsDetlaX += absDeltaX;
+				totAbsDetlaX += Math.Abs(pts[i].X - pts[i-1].X);
 			}
 			return totAbsDetlaX;
 		}
@@ -106,8 +105,7 @@ namespace DradaZo.InkGestures {
 				int absDeltaX = Math.Abs(pts[i].X - pts[i-1].X);
 				// Integer division truncates each segment. For example, dx=3 and dy=0 adds 1, so
 				// many short steps undercount.
-				int yx = (absDeltaX + absDeltaY)/2;
-				Length += yx;
+				Length += (absDeltaX + absDeltaY)/2;
 			}
 			return Length;
 		}

@@ -37,7 +37,7 @@ namespace DradaZo.InkGestures {
 		/// <summary>
 		/// Posted by InkGesturesCtl to show the intro window once the pane is idle.
 		/// </summary>
-		private const int WM_SHOWINTRO = Win32.WM_USER + 2;
+		public const int WM_SHOWINTRO = Win32.WM_USER + 2;
 
 		/// <summary>
 		/// Live (not disposed) windows, checked for splits and replaced panes when idle.

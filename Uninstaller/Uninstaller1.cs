@@ -88,7 +88,7 @@ public class Uninstaller1 : System.Configuration.Install.Installer
             processes = Process.GetProcessesByName("OUTLOOK");
             while (processes != null && processes.Length > 0)
             {
-                DialogResult ret = MessageBox.Show((IWin32Window)null, "Please shut down Microsoft Outlook before continuing", "Outlook Running", MessageBoxButtons.RetryCancel, MessageBoxIcon.Warning);
+                DialogResult ret = MessageBox.Show(null, "Please shut down Microsoft Outlook before continuing", "Outlook Running", MessageBoxButtons.RetryCancel, MessageBoxIcon.Warning);
                 if (ret == DialogResult.Cancel)
                 {
                     // Throwing InstallException is how a custom action tells the setup to abort.
@@ -100,7 +100,7 @@ public class Uninstaller1 : System.Configuration.Install.Installer
             processes = Process.GetProcessesByName("WINWORD");
             while (processes != null && processes.Length > 0)
             {
-                DialogResult ret = MessageBox.Show((IWin32Window)null, "Please shut down Microsoft Word before continuing", "Word Running", MessageBoxButtons.RetryCancel, MessageBoxIcon.Warning);
+                DialogResult ret = MessageBox.Show(null, "Please shut down Microsoft Word before continuing", "Word Running", MessageBoxButtons.RetryCancel, MessageBoxIcon.Warning);
                 if (ret == DialogResult.Cancel)
                 {
                     throw new InstallException("Cancelling uninstall of InkGestures.");
@@ -112,7 +112,7 @@ public class Uninstaller1 : System.Configuration.Install.Installer
         {
             // With no process list there is no check to repeat, so the user is asked once and OK
             // goes on without checking.
-            DialogResult ret = MessageBox.Show((IWin32Window)null, "The uninstaller is unable to determine if Microsoft Outlook or Word is currently running. Please shut down all instances of Microsoft Outlook or Word before continuing.", "Unable to Enumerate Processes", MessageBoxButtons.OKCancel, MessageBoxIcon.Warning);
+            DialogResult ret = MessageBox.Show(null, "The uninstaller is unable to determine if Microsoft Outlook or Word is currently running. Please shut down all instances of Microsoft Outlook or Word before continuing.", "Unable to Enumerate Processes", MessageBoxButtons.OKCancel, MessageBoxIcon.Warning);
             if (ret == DialogResult.Cancel)
             {
                 throw new InstallException("Cancelling uninstall of InkGestures.");
@@ -162,18 +162,18 @@ public class Uninstaller1 : System.Configuration.Install.Installer
                 /// 
                 ////////////////////////////////////////////////////////////
                 /// now the on/off option and the options item in the "Tools" menu
-                commandBar = app.CommandBars[InkGesturesStrings.ToolsMenuString] as Microsoft.Office.Core.CommandBar;
+                commandBar = app.CommandBars[InkGesturesStrings.ToolsMenuString];
 
                 if (commandBar != null)
                 {
-                    ctrl = commandBar.FindControl(Microsoft.Office.Core.MsoControlType.msoControlButton, NULL, OfficeControlTags.ToggleGesturesMenuTag, NULL, false) as Microsoft.Office.Core.CommandBarControl;
+                    ctrl = commandBar.FindControl(Microsoft.Office.Core.MsoControlType.msoControlButton, NULL, OfficeControlTags.ToggleGesturesMenuTag, NULL, false);
                     if (ctrl != null)
                     {
                         ctrl.Delete(Type.Missing);
                         if (Marshal.IsComObject(ctrl)) Marshal.ReleaseComObject(ctrl);
                     }
 
-                    ctrl = commandBar.FindControl(Microsoft.Office.Core.MsoControlType.msoControlButton, NULL, OfficeControlTags.OptionsMenuTag, NULL, false) as Microsoft.Office.Core.CommandBarControl;
+                    ctrl = commandBar.FindControl(Microsoft.Office.Core.MsoControlType.msoControlButton, NULL, OfficeControlTags.OptionsMenuTag, NULL, false);
                     if (ctrl != null)
                     {
                         ctrl.Delete(Type.Missing);
@@ -186,11 +186,11 @@ public class Uninstaller1 : System.Configuration.Install.Installer
                 /// 
                 ////////////////////////////////////////////////////////////
                 /// the "Gesture Help" item added to the top level "Help" menu
-                commandBar = app.CommandBars[InkGesturesStrings.HelpMenuString] as Microsoft.Office.Core.CommandBar;
+                commandBar = app.CommandBars[InkGesturesStrings.HelpMenuString];
 
                 if (commandBar != null)
                 {
-                    ctrl = commandBar.FindControl(Microsoft.Office.Core.MsoControlType.msoControlButton, NULL, OfficeControlTags.GesturesHelpBtnTag, NULL, false) as Microsoft.Office.Core.CommandBarControl;
+                    ctrl = commandBar.FindControl(Microsoft.Office.Core.MsoControlType.msoControlButton, NULL, OfficeControlTags.GesturesHelpBtnTag, NULL, false);
                     if (ctrl != null)
                     {
                         ctrl.Delete(Type.Missing);
