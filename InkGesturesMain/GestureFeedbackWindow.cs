@@ -100,7 +100,7 @@ namespace DradaZo.InkGestures
 		/// <summary>
 		/// Shows the window without taking the focus from the document.
 		/// </summary>
-		public void MyShow()
+		public void ShowNoActivate()
 		{
 			this.Opacity = 1.0;
 			this.Show();

@@ -1074,16 +1074,16 @@ namespace DradaZo.InkGestures
             if (n == 0)
                 return new Point(0, 0);
             minNdx = -1;
-            Point bigY = pts[start];
+            Point minYPt = pts[start];
             for (int j = start; j <= end && j < pts.Length; j++)
             {
-                if (bigY.Y > pts[j].Y)
+                if (minYPt.Y > pts[j].Y)
                 {
-                    bigY = pts[j];
+                    minYPt = pts[j];
                     minNdx = j;
                 }
             }
-            return bigY;
+            return minYPt;
         }
 
         private Point getMaxYPoint(Point[] pts, ref int maxNdx)
@@ -1100,16 +1100,16 @@ namespace DradaZo.InkGestures
             if (n == 0)
                 return new Point(0, 0);
             maxNdx = -1;
-            Point bigY = pts[start];
+            Point maxYPt = pts[start];
             for (int j = start; j <= end && j<pts.Length; j++)
             {
-                if (bigY.Y < pts[j].Y)
+                if (maxYPt.Y < pts[j].Y)
                 {
-                    bigY = pts[j];
+                    maxYPt = pts[j];
                     maxNdx = j;
                 }
             }
-            return bigY;
+            return maxYPt;
         }
 
         /// <summary>
@@ -1128,63 +1128,63 @@ namespace DradaZo.InkGestures
             if (pts.Length >= 3)
             {
                 int n = pts.Length;
-                Point q = pts[0];
+                Point first = pts[0];
                 int topNdx = -1;
-                Point bigY = getMinYPoint(pts, 2, pts.Length - 2, ref topNdx);
+                Point apex = getMinYPoint(pts, 2, pts.Length - 2, ref topNdx);
 
                 if (topNdx == -1)
                     return false;
 
-                int qqq = 0;
-                int ttt = 0;
-                Point leftMost = getMaxYPoint(pts, 0, topNdx - 1, ref qqq);   // north-west part of chevron
-                if (Dist(pts[0], leftMost) > 120)
+                int leftNdx = 0;
+                int rightNdx = 0;
+                Point leftLowest = getMaxYPoint(pts, 0, topNdx - 1, ref leftNdx);   // north-west part of chevron
+                if (Dist(pts[0], leftLowest) > 120)
                     return false;
-                Point rightMost = getMaxYPoint(pts, topNdx, pts.Length - 1, ref ttt);
-                if (Dist(rightMost, pts[pts.Length - 1]) > 120)  // north-east part of chevron
-                    return false;
-
-                if (bigY.Y +200  > rightMost.Y || bigY.Y +200 > leftMost.Y) // cusp must be up near top of chevron !
+                Point rightLowest = getMaxYPoint(pts, topNdx, pts.Length - 1, ref rightNdx);
+                if (Dist(rightLowest, pts[pts.Length - 1]) > 120)  // north-east part of chevron
                     return false;
 
-                int q2 = Dist(leftMost, bigY);         // center to nw, and center to ne must be about same !
-                int t2 = Dist(rightMost, bigY);
-
-                if (q2 <= 0)
+                if (apex.Y +200  > rightLowest.Y || apex.Y +200 > leftLowest.Y) // cusp must be up near top of chevron !
                     return false;
 
-                if (t2 <= 0)
+                int leftLeg = Dist(leftLowest, apex);         // center to nw, and center to ne must be about same !
+                int rightLeg = Dist(rightLowest, apex);
+
+                if (leftLeg <= 0)
                     return false;
 
-                if(q2 < t2/8.0)
+                if (rightLeg <= 0)
                     return false;
 
-                if (t2 < q2/8.0)
+                if(leftLeg < rightLeg/8.0)
                     return false;
 
-                Point q4 = pts[n - 1];
+                if (rightLeg < leftLeg/8.0)
+                    return false;
+
+                Point last = pts[n - 1];
                 Rectangle r = stroke.GetBoundingBox();
                 // This if has no braces, so the else below belongs to the inner X test, not to the
                 // size test. The else branch lets a chevron drawn from right to left pass.
                 if (r.Width > 200 && r.Width<3000 &&r.Height > 400)
-                if ( q.X + 50 > bigY.X && bigY.X+50 > q4.X)
+                if ( first.X + 50 > apex.X && apex.X+50 > last.X)
                 {
-                    if (bigY.Y < q.Y && bigY.Y < q4.Y)
+                    if (apex.Y < first.Y && apex.Y < last.Y)
                     {
-                        if (appBridge.FontHeightMultiplier(q.X, q.Y, r.Height) < 5.5f)
+                        if (appBridge.FontHeightMultiplier(first.X, first.Y, r.Height) < 5.5f)
                         {
-                            hotPoint = bigY;
+                            hotPoint = apex;
                             return true;
                         }
                     }
                 }
-                else if ( q.X - 50 < bigY.X && bigY.X -50 < q4.X)
+                else if ( first.X - 50 < apex.X && apex.X -50 < last.X)
                 {
-                    if (bigY.Y < q.Y && bigY.Y < q4.Y)
+                    if (apex.Y < first.Y && apex.Y < last.Y)
                     {
-                        if (appBridge.FontHeightMultiplier(q.X, q.Y, r.Height) < 5.5f)
+                        if (appBridge.FontHeightMultiplier(first.X, first.Y, r.Height) < 5.5f)
                         {
-                            hotPoint = bigY;
+                            hotPoint = apex;
                             return true;
                         }
                     }
@@ -1273,7 +1273,7 @@ namespace DradaZo.InkGestures
                     ss.AbsDeltaY < Math.Max(200, ss.AbsDeltaX / divisor))
                 {
                     ss.CalcDeviationsInY(stroke);
-                    if (ss.TotalAbsDetlaY > ss.Height * 2.3 && ss.Height > 175)
+                    if (ss.TotalAbsDeltaY > ss.Height * 2.3 && ss.Height > 175)
                     {
                         return ss.SingleHorzDirection(stroke);
                     }
@@ -1301,7 +1301,7 @@ namespace DradaZo.InkGestures
                     ss.AbsDeltaY < Math.Max(200, ss.AbsDeltaX / divisor))
                 {
                     ss.CalcDeviationsInY(stroke);
-                    if (ss.TotalAbsDetlaY > ss.Height * 2.2)
+                    if (ss.TotalAbsDeltaY > ss.Height * 2.2)
                     {
                         return ss.SingleHorzDirection(stroke);
                     }
@@ -1310,7 +1310,7 @@ namespace DradaZo.InkGestures
                     // more than 1.7 times its height in total.
                     Point p0 = stroke.GetPoint(0);
                     Point pQ = stroke.GetPoint(stroke.GetPoints().Length - 1);
-                    if (VertDist(p0, pQ) < 150 && ss.Height > 250 && ss.TotalAbsDetlaY > ss.Height * 1.7)
+                    if (VertDist(p0, pQ) < 150 && ss.Height > 250 && ss.TotalAbsDeltaY > ss.Height * 1.7)
                         return true;
                 }
             }
@@ -1338,20 +1338,20 @@ namespace DradaZo.InkGestures
         /// </summary>
         public bool IsLeftToRightDiagonalShort(Stroke stroke)
         {
-            int[] pCusps = stroke.BezierCusps;
-            if (pCusps.Length == 2 || pCusps.Length == 3)
+            int[] bCusps = stroke.BezierCusps;
+            if (bCusps.Length == 2 || bCusps.Length == 3)
             {
                 StrokeStats ss = new StrokeStats();
                 ss.Calc(stroke);
-                int temp = Math.Abs(ss.AbsDeltaY - ss.AbsDeltaX);
-                if (temp < ss.AbsDeltaX / 2 && temp < ss.AbsDeltaY / 2)
+                int diff = Math.Abs(ss.AbsDeltaY - ss.AbsDeltaX);
+                if (diff < ss.AbsDeltaX / 2 && diff < ss.AbsDeltaY / 2)
                 {
-                    if (pCusps.Length == 3)
+                    if (bCusps.Length == 3)
                     {
                         Point[] pts = stroke.GetPoints();
-                        Point pt0 = pts[pCusps[0]];
-                        Point ptQ = pts[pCusps[1]];
-                        Point pt4 = pts[pCusps[2]];
+                        Point pt0 = pts[bCusps[0]];
+                        Point ptQ = pts[bCusps[1]];
+                        Point pt4 = pts[bCusps[2]];
                         if (pt0.X < ptQ.X && ptQ.X < pt4.X &&
                             pt0.Y < ptQ.Y && ptQ.Y < pt4.Y)
                         {

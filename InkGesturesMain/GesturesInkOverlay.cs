@@ -276,16 +276,16 @@ public class GesturesInkOverlay: InkOverlay {
    {
       IntPtr dc = Win32.GetDC(Handle);
       Point locationPoint = new Point(rect.Location.X, rect.Location.Y);
-      Point degelPoint    = new Point(rect.Right, rect.Bottom);
+      Point bottomRightPoint = new Point(rect.Right, rect.Bottom);
       Renderer.InkSpaceToPixel(dc, ref locationPoint);
-      Renderer.InkSpaceToPixel(dc, ref degelPoint);
+      Renderer.InkSpaceToPixel(dc, ref bottomRightPoint);
       Win32.ReleaseDC(Handle, dc);
       
       Win32.RECT win32Rect = new Win32.RECT();
       win32Rect.left   = locationPoint.X <= 0 ? locationPoint.X : locationPoint.X-1;
       win32Rect.top    = locationPoint.Y <= 0 ? locationPoint.Y : locationPoint.Y-1;
-      win32Rect.right  = degelPoint.X + 1;
-      win32Rect.bottom = degelPoint.Y + 1;
+      win32Rect.right  = bottomRightPoint.X + 1;
+      win32Rect.bottom = bottomRightPoint.Y + 1;
       Win32.InvalidateRect(Handle, ref win32Rect, repaint);
       Win32.UpdateWindow(Handle);
    }

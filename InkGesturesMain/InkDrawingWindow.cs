@@ -139,27 +139,27 @@ namespace DradaZo.InkGestures
 		public static InkDrawingWindow GetDockedCmdBarWindow(IntPtr handle, CommandBar cmdBar)
 		{
 			// Find window docked on the left
-			IntPtr DockTopDockedWindow = new IntPtr(Win32.FindWindowEx((int) handle,0,"MsoCommandBarDock","MsoDockLeft"));
-			if(DockTopDockedWindow== IntPtr.Zero)
+			IntPtr dockBar = new IntPtr(Win32.FindWindowEx((int) handle,0,"MsoCommandBarDock","MsoDockLeft"));
+			if(dockBar == IntPtr.Zero)
 				return null;
-			IntPtr dockedWindow = new IntPtr(Win32.FindWindowEx((int) DockTopDockedWindow,0,"MsoCommandBar", InkDrawingAndWritingText));
+			IntPtr dockedWindow = new IntPtr(Win32.FindWindowEx((int) dockBar,0,"MsoCommandBar", InkDrawingAndWritingText));
 			// if not then find window docked on the right
 			if(dockedWindow == IntPtr.Zero)
 			{
-				DockTopDockedWindow = new IntPtr(Win32.FindWindowEx((int) handle,0,"MsoCommandBarDock","MsoDockRight"));
-				dockedWindow = new IntPtr(Win32.FindWindowEx((int) DockTopDockedWindow,0,"MsoCommandBar", InkDrawingAndWritingText));
+				dockBar = new IntPtr(Win32.FindWindowEx((int) handle,0,"MsoCommandBarDock","MsoDockRight"));
+				dockedWindow = new IntPtr(Win32.FindWindowEx((int) dockBar,0,"MsoCommandBar", InkDrawingAndWritingText));
 			}
 			// if not then find window docked on the top
 			if(dockedWindow == IntPtr.Zero)
 			{
-				DockTopDockedWindow = new IntPtr(Win32.FindWindowEx((int) handle,0,"MsoCommandBarDock","MsoDockTop"));
-				dockedWindow = new IntPtr(Win32.FindWindowEx((int) DockTopDockedWindow,0,"MsoCommandBar", InkDrawingAndWritingText));
+				dockBar = new IntPtr(Win32.FindWindowEx((int) handle,0,"MsoCommandBarDock","MsoDockTop"));
+				dockedWindow = new IntPtr(Win32.FindWindowEx((int) dockBar,0,"MsoCommandBar", InkDrawingAndWritingText));
 			}
 			// if not then find window docked on the bottom
 			if(dockedWindow == IntPtr.Zero)
 			{
-				DockTopDockedWindow = new IntPtr(Win32.FindWindowEx((int) handle,0,"MsoCommandBarDock","MsoDockBottom"));
-				dockedWindow = new IntPtr(Win32.FindWindowEx((int) DockTopDockedWindow,0,"MsoCommandBar", InkDrawingAndWritingText));
+				dockBar = new IntPtr(Win32.FindWindowEx((int) handle,0,"MsoCommandBarDock","MsoDockBottom"));
+				dockedWindow = new IntPtr(Win32.FindWindowEx((int) dockBar,0,"MsoCommandBar", InkDrawingAndWritingText));
 			}
 			if(dockedWindow != IntPtr.Zero)
 			{

@@ -70,11 +70,11 @@ namespace DradaZo.InkGestures
 		bool ExitGesturesOnKeyboardMode = false;
 		private bool showFeedback = false;
 		
-		// IGLA: Product code for license
+		// Product code for license
 		private const int INKGESTURES_PRODUCT_CODE = 44;
 		private const string LICENSE_KEY_PATH = @"Software\DradaZo\InkGestures\License";
 
-		// IGLA:  Classes implementing the license
+		// Classes implementing the license
 		private LicensedApp LicensedApp = new LicensedApp();
 
 		private ExpiredDlg expiredDlg = null;
@@ -96,7 +96,7 @@ namespace DradaZo.InkGestures
 			return instance;
 		}
 
-		// IGLA: Class constructor
+		// Class constructor
 		private InkGesturesCtl()
 		{
 			setupLicense();
@@ -106,7 +106,7 @@ namespace DradaZo.InkGestures
 			appOptions.Load();
 		}
 
-		// IGLA: display the expired dialog
+		// display the expired dialog
 		private void showExpiredMsg()
 		{
 			using (new EnableThemingInScope(true))
@@ -287,21 +287,21 @@ namespace DradaZo.InkGestures
 			}
 			if(wa[0] == null)
 			{
-				InkDrawingWindow book = 
+				InkDrawingWindow cmdBarWindow = 
 					InkDrawingWindow.GetDockedCmdBarWindow(activeWindow.MainWindowHandle,
 						OfficeControls.InkDrawingWritingBar);
-				if(book != null)
+				if(cmdBarWindow != null)
 				{
-					wa[0] = book;
+					wa[0] = cmdBarWindow;
 				}
 			}
 			if(wa[1] == null)
 			{
-				InkDrawingWindow book = InkDrawingWindow.GetFloatingCmdBarWindow(
+				InkDrawingWindow cmdBarWindow = InkDrawingWindow.GetFloatingCmdBarWindow(
 					OfficeControls.InkDrawingWritingBar);
-				if(book != null)
+				if(cmdBarWindow != null)
 				{
-					wa[1] = book;
+					wa[1] = cmdBarWindow;
 				}
 			}
 		}
@@ -318,21 +318,21 @@ namespace DradaZo.InkGestures
 			}
 			if(wa[0] == null)
 			{
-				InkCmdBarWindow book = 
+				InkCmdBarWindow cmdBarWindow = 
 					InkCmdBarWindow.GetDockedCmdBarWindow(activeWindow.MainWindowHandle, 
 						OfficeControls.InkCmdBar);
-				if(book != null)
+				if(cmdBarWindow != null)
 				{
-					wa[0] = book;
+					wa[0] = cmdBarWindow;
 				}
 			}
 			if(wa[1] == null)
 			{
-				InkCmdBarWindow book = InkCmdBarWindow.GetFloatingCmdBarWindow(
+				InkCmdBarWindow cmdBarWindow = InkCmdBarWindow.GetFloatingCmdBarWindow(
 					OfficeControls.InkCmdBar);
-				if(book != null)
+				if(cmdBarWindow != null)
 				{
-					wa[1] = book;
+					wa[1] = cmdBarWindow;
 				}
 			}
 		}
@@ -693,7 +693,7 @@ namespace DradaZo.InkGestures
 				Selection sel = word.ActiveWindow.Selection;
 				if(sel != null)
 				{
-					// IGNote -- need to preserve the bold status of the range
+					// need to preserve the bold status of the range
 					int s = sel.Range.Start;
 					int e = sel.Range.End;
 					int pb = sel.Range.Bold;
@@ -957,7 +957,7 @@ namespace DradaZo.InkGestures
 			{
 				feedbackWindow.MoveTo(pt);
 				if(!feedbackWindow.Visible)
-					feedbackWindow.MyShow();
+					feedbackWindow.ShowNoActivate();
 				feedbackWindow.FadeOut(wa, pt);
 			}
 
@@ -1080,7 +1080,7 @@ namespace DradaZo.InkGestures
 			OfficeControls.SetGesturesText(false);
 		}
 
-        // IGLA: Helper method to setup license
+        // Helper method to setup license
 		private void setupLicense()
 		{
 			if (this.LicensedApp == null)

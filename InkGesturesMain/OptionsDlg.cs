@@ -469,7 +469,7 @@ namespace DradaZo.InkGestures
 			this.checkedListBoxGestures.Sorted = true;
 			this.checkedListBoxGestures.TabIndex = 1;
 			this.checkedListBoxGestures.SelectedIndexChanged += new System.EventHandler(this.checkedListBoxGestures_SelectedIndexChanged);
-			this.checkedListBoxGestures.ItemCheck += new System.Windows.Forms.ItemCheckEventHandler(this.checkedListBox1_ItemCheck);
+			this.checkedListBoxGestures.ItemCheck += new System.Windows.Forms.ItemCheckEventHandler(this.checkedListBoxGestures_ItemCheck);
 			// 
 			// tabLogging
 			// 
@@ -977,7 +977,7 @@ namespace DradaZo.InkGestures
 			deselectAll();
 		}
 
-		private void checkedListBox1_ItemCheck(object sender, System.Windows.Forms.ItemCheckEventArgs e)
+		private void checkedListBoxGestures_ItemCheck(object sender, System.Windows.Forms.ItemCheckEventArgs e)
 		{
 			updateCheckedItems(e.Index, e.CurrentValue, e.NewValue);
 		}

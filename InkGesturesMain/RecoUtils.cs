@@ -30,7 +30,7 @@ namespace DradaZo.InkGestures {
 			double deltaX;
 			double deltaY;
 			double ang;
-			double smallTime = 0;
+			double stepAng = 0;
 
 			CalcSlope(pts[0], pts[distance-1], out deltaX, out deltaY, out ang);
 
@@ -46,7 +46,7 @@ namespace DradaZo.InkGestures {
 			double recalcAng = 0;
 			
 			while(tryIdx<nrOfPts-distance) {
-				CalcSlope(pts[tryIdx], pts[tryIdx+distance], out newDeltaX, out newDeltaY, out smallTime);
+				CalcSlope(pts[tryIdx], pts[tryIdx+distance], out newDeltaX, out newDeltaY, out stepAng);
 				tryIdx += distance;
 				if(newDeltaX!=0 || newDeltaY!=0) {
 					sumup++;
@@ -71,7 +71,7 @@ namespace DradaZo.InkGestures {
 				// A window of steps grows until its summed movement reaches a squared length of
 				// 18. Steps with no movement are skipped, so pen pauses don't dilute the average.
 				while(onIdx<nrOfPts-distance) {
-					CalcSlope(pts[onIdx], pts[onIdx+distance], out newDeltaX, out newDeltaY, out smallTime);
+					CalcSlope(pts[onIdx], pts[onIdx+distance], out newDeltaX, out newDeltaY, out stepAng);
 					onIdx += distance;
 					if(newDeltaX!=0 || newDeltaY!=0) {
 						hit++;
@@ -102,7 +102,7 @@ namespace DradaZo.InkGestures {
 						// After a cusp, the reference slope is rebuilt from the points that follow
 						// it, before the next window is compared.
 						while(tryIdx<nrOfPts-distance) {
-							CalcSlope(pts[tryIdx], pts[tryIdx+distance], out newDeltaX, out newDeltaY, out smallTime);
+							CalcSlope(pts[tryIdx], pts[tryIdx+distance], out newDeltaX, out newDeltaY, out stepAng);
 							tryIdx += distance;
 							if(newDeltaX!=0 || newDeltaY!=0) {
 								sumup++;

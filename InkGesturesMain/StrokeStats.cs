@@ -20,7 +20,7 @@ namespace DradaZo.InkGestures {
 		public Point[] Pts;
 		public int Height;
 		public int Width;
-		public int TotalAbsDetlaY;
+		public int TotalAbsDeltaY;
 		public int TotalDeltaY;
 		public System.Collections.ArrayList DeltaYs = new ArrayList();
 		public System.Collections.ArrayList AbsDeltaYs = new ArrayList();
@@ -65,7 +65,7 @@ namespace DradaZo.InkGestures {
 			DeltaYs.Clear();
 			AbsDeltaYs.Clear();
 			TotalDeltaY = 0;
-			TotalAbsDetlaY = 0;
+			TotalAbsDeltaY = 0;
 
 			for(int i=1; i<ptsLength; i++) {
 				// DeltaYs and AbsDeltaYs get one entry per segment, n-1 in all, and stay empty for
@@ -75,7 +75,7 @@ namespace DradaZo.InkGestures {
 				int absDeltaY = Math.Abs(deltaY);
 				AbsDeltaYs.Add(absDeltaY);
 				TotalDeltaY += deltaY;
-				TotalAbsDetlaY += absDeltaY;
+				TotalAbsDeltaY += absDeltaY;
 			}
 		}
 
@@ -85,12 +85,12 @@ namespace DradaZo.InkGestures {
 			Point[] pts = stroke.GetPoints();
 			int ptsLength = pts.Length;
 
-			int totAbsDetlaX = 0;
+			int totAbsDeltaX = 0;
 
 			for(int i=1; i<ptsLength; i++) {
-				totAbsDetlaX += Math.Abs(pts[i].X - pts[i-1].X);
+				totAbsDeltaX += Math.Abs(pts[i].X - pts[i-1].X);
 			}
-			return totAbsDetlaX;
+			return totAbsDeltaX;
 		}
 
 		// The length of a gesture, averaging between the two legs - horizontal and vertical

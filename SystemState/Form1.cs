@@ -91,7 +91,7 @@ namespace DradaZo.SystemState
 			this.runReportBtn.Name = "runReportBtn";
 			this.runReportBtn.TabIndex = 0;
 			this.runReportBtn.Text = "Run Report";
-			this.runReportBtn.Click += new System.EventHandler(this.button1_Click);
+			this.runReportBtn.Click += new System.EventHandler(this.runReportBtn_Click);
 			// 
 			// listBox1
 			// 
@@ -154,7 +154,7 @@ namespace DradaZo.SystemState
 			}
 		}
 
-		private void button1_Click(object sender, System.EventArgs e) 
+		private void runReportBtn_Click(object sender, System.EventArgs e) 
 		{
 			restoreCursor = this.Cursor;
 			// The report runs on the window's own thread, as from Save Report: it fills the list and
@@ -380,10 +380,10 @@ namespace DradaZo.SystemState
 						if (s.Substring(1, 3).Equals("2.0")) 
 							dotNet2pt0 = true;
 
-						RegistryKey keyOffice = null;
+						RegistryKey keyVersion = null;
 						try 
 						{
-							keyOffice = keyPolicy.OpenSubKey(s);
+							keyVersion = keyPolicy.OpenSubKey(s);
 						}
 						catch (ObjectDisposedException) 
 						{
@@ -395,14 +395,14 @@ namespace DradaZo.SystemState
 							MessageBox.Show(this, "There was a problem reading the registry settings: " + ex.Message, 
 								"Unable to Read Registry");
 						}
-						if (keyOffice != null) 
+						if (keyVersion != null) 
 						{
 							string values= " values: ";
-							string[] valueNames = keyOffice.GetValueNames();
+							string[] valueNames = keyVersion.GetValueNames();
 							foreach (string v in valueNames) 
-								values = values + v + "=" + keyOffice.GetValue(v);
-							runtimes.Add(keyOffice.Name + values);
-							keyOffice.Close();
+								values = values + v + "=" + keyVersion.GetValue(v);
+							runtimes.Add(keyVersion.Name + values);
+							keyVersion.Close();
 						}
 					}
 				}
