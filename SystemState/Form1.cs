@@ -18,7 +18,7 @@ using DradaZo.InkGestures;
 namespace DradaZo.SystemState
 {
 	/// <summary>
-	/// Main window. Run Report collects system data on a worker thread and lists it, and Save
+	/// Main window. Run Report collects system data and lists it, and Save
 	/// Report writes those same list lines to a text file.
 	/// </summary>
 	public class Form1 : System.Windows.Forms.Form

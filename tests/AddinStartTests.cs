@@ -17,7 +17,7 @@ using Timer = System.Windows.Forms.Timer;
 namespace DradaZo.Tests
 {
 	/// <summary>
-	/// Loading the add-in as Word does (jobs 1, 2, 7, 11) and the licence rules under it (job 6).
+	/// Loading the add-in as Word does, starting gestures, the debug log and the licence rules under them.
 	/// The licence lives in the registry keys LicensedApp uses; each test starts and ends without it.
 	/// </summary>
 	[Collection("UI")]

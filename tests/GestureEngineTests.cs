@@ -11,7 +11,7 @@ using Xunit;
 
 namespace DradaZo.Tests
 {
-	/// <summary>Shape gestures (job 3), recognised gestures (job 4) and the rules they rest on.</summary>
+	/// <summary>Shape gestures, recognised gestures and the rules they rest on.</summary>
 	[Collection("UI")]
 	public class GestureEngineTests
 	{

@@ -12,7 +12,7 @@ using Xunit;
 
 namespace DradaZo.Tests
 {
-	/// <summary>Help window (job 8), feedback window (job 9) and the gesture log (job 10).</summary>
+	/// <summary>Help window, feedback window and the gesture log.</summary>
 	[Collection("UI")]
 	public class GestureLogTests
 	{

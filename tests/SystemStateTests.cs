@@ -16,7 +16,7 @@ using Xunit;
 
 namespace DradaZo.Tests
 {
-	/// <summary>SystemState (jobs 13-15): Run Report, its rules, and the Results window.</summary>
+	/// <summary>SystemState: Run Report, its rules, and the Results window.</summary>
 	[Collection("UI")]
 	public class SystemStateTests
 	{
@@ -234,7 +234,7 @@ namespace DradaZo.Tests
 		}
 	}
 
-	/// <summary>Setup custom actions (jobs 16-17), as an installer host runs them.</summary>
+	/// <summary>Setup custom actions, as an installer host runs them.</summary>
 	[Collection("UI")]
 	public class SetupTests
 	{

@@ -90,7 +90,7 @@ namespace DradaZo.Tests
 		}
 	}
 
-	/// <summary>Window tracking (job 12) and the window rules it rests on.</summary>
+	/// <summary>Window tracking and the window rules it rests on.</summary>
 	[Collection("UI")]
 	public class WindowTrackingTests
 	{
