@@ -278,7 +278,7 @@ namespace DradaZo.InkGestures
             if (strokes.Count <= 1)   // must be more than 1 stroke - 1st stroke is chevron, other strokes are the overwritten string
                 return false;
 
-            Rectangle bounds1 = strokes[0].GetBoundingBox();   // chevron boundBox
+            Rectangle chevronBounds = strokes[0].GetBoundingBox();   // chevron boundBox
 
             // The bounds start from the second stroke, not from an empty rectangle. An empty
             // rectangle at the origin would stretch the union out to (0,0).
@@ -294,9 +294,9 @@ namespace DradaZo.InkGestures
             // at any zoom. For example, with a chevron 400 high the text's midpoint must be less
             // than 600 below the hot point. The text's bottom must also be less than 800 above the
             // hot point, and its top must be more than 4 units above the chevron's top.
-            if (pt.Y < (hotPoint.Y + (bounds1.Height * 3) / 2) &&
-                (hotPoint.Y - 2*bounds1.Height) < bounds.Bottom && bounds.Bottom < bounds1.Bottom && bounds.Top < (bounds1.Top-4) &&
-                bounds.X > (hotPoint.X - (2*bounds1.Width)))
+            if (pt.Y < (hotPoint.Y + (chevronBounds.Height * 3) / 2) &&
+                (hotPoint.Y - 2*chevronBounds.Height) < bounds.Bottom && bounds.Bottom < chevronBounds.Bottom && bounds.Top < (chevronBounds.Top-4) &&
+                bounds.X > (hotPoint.X - (2*chevronBounds.Width)))
             {// must overlap in X
                 RecognitionStatus recognitionStatus;
                 RecognizerContext rc = new RecognizerContext();
@@ -309,8 +309,8 @@ namespace DradaZo.InkGestures
                 int ii;
                 for (ii=0; ii< strokeIds.Length; ii++)
                     strokeIds[ii] = inkOverlay.Ink.Strokes[ii+1].Id;  
-                Strokes str2 = inkOverlay.Ink.CreateStrokes(strokeIds);            
-                rc.Strokes = str2;
+                Strokes textStrokes = inkOverlay.Ink.CreateStrokes(strokeIds);            
+                rc.Strokes = textStrokes;
  
                 RecognitionResult rs = rc.Recognize(out recognitionStatus);
                 if (recognitionStatus == RecognitionStatus.NoError)
@@ -402,24 +402,24 @@ namespace DradaZo.InkGestures
 
             // Poor is the lowest confidence, so recoTest accepts any result here. The real
             // filtering comes from the size checks inside recog and the width check below.
-            bool rc1 = recog(rc, ref gesture, inSel, allowPunctuation, RecognitionConfidence.Poor, numStrokes, strokes);
-            if (rc1)
+            bool recognized = recog(rc, ref gesture, inSel, allowPunctuation, RecognitionConfidence.Poor, numStrokes, strokes);
+            if (recognized)
             {
                 if (gesture == WordGesture.wgPeriod ||
                     gesture == WordGesture.wgComma ||
                     gesture == WordGesture.wgColon ||
                     gesture == WordGesture.wgSemicolon)
                 {// validate that this is not part of some big scribbly graph
-                    Rectangle bounds1 = strokes.GetBoundingBox();
+                    Rectangle bounds = strokes.GetBoundingBox();
                     // A period, comma, colon or semicolon wider than 500 ink units is taken as
                     // part of a larger drawing, not as punctuation.
-                    if (bounds1.Width > 500)
-                        rc1 = false;
+                    if (bounds.Width > 500)
+                        recognized = false;
                 }
 
             }
             rc.Dispose();
-            return rc1;
+            return recognized;
         }
 
         /// <summary>
@@ -638,9 +638,9 @@ namespace DradaZo.InkGestures
             rc.RecognitionFlags = RecognitionModes.WordMode;
 
             rc.Strokes = strokes;
-            bool rc1 = recog(rc, ref gesture, inSel, allowPunctuation, RecognitionConfidence.Strong, 1, strokes);
+            bool recognized = recog(rc, ref gesture, inSel, allowPunctuation, RecognitionConfidence.Strong, 1, strokes);
             rc.Dispose();
-            return rc1;
+            return recognized;
         }
 
         /// <summary>
